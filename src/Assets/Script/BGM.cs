@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class BGM : MonoBehaviour
+{
+    public MainControllor MCScript;
+
+    public AudioSource EFS;
+    public AudioSource BGMusic;
+
+    public AudioClip Eliminate;
+
+    public void EFSEliminate()
+    {
+        if (MCScript.GetBGS() == 1)
+        {
+            EFS.clip = Eliminate;
+            EFS.Play();
+        }
+    }
+
+}
