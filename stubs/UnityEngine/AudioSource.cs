@@ -1,0 +1,20 @@
+// Stand-in for Unity: AudioSource. There is no sound device: it records what plays, for the host to show.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AudioSource : Component
+    {
+        public AudioClip clip { get; set; }
+
+        /// <summary>
+        /// The clips that played, oldest first; the host reads and clears it.
+        /// </summary>
+        public List<AudioClip> Played { get; } = new List<AudioClip>();
+
+        public void Play()
+        {
+            Played.Add(clip);
+        }
+    }
+}
