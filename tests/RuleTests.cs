@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -42,6 +43,25 @@ public class RuleTests
         Assert.Equal(1, game.Board()[0]);
         Assert.Equal(0, game.Board()[2]);
         Assert.Equal('1', PlayerPrefs.GetString("BallsPos")[0]);
+    }
+
+    [Fact]
+    public void DoubleClickMovesOnlyToACellWhosePathWasFound()
+    {
+        // Cell 80 is walled in by 71 and 79; 40 is reachable.
+        PlayerPrefs.SetInt("DoubleClickr", 1);
+        Saved.Board("0:1 71:2 79:3");
+        Game game = new Game();
+
+        foreach (string cell in new[] { "0", "80", "80", "40", "80", "40" })
+            game.Click(cell);
+        Assert.Equal(1, game.Board()[0]);
+        Assert.Equal('1', PlayerPrefs.GetString("BallsPos")[0]);
+        Assert.Equal("CursorBlue", game.Main.PosTFM.GetChild(40).GetComponent<Image>().sprite.name);
+
+        game.Click("40");
+        Assert.Equal(1, game.Board()[40]);
+        Assert.Equal('1', PlayerPrefs.GetString("BallsPos")[40]);
     }
 
     [Theory]

@@ -345,6 +345,8 @@ public class MainControllor : MonoBehaviour
 
     void ClickTarget(int posIndex)
     {
+        if (_chooseTarget >= 0)
+            _posBtns[_chooseTarget].SetCursor(0);
         _chooseTarget = posIndex;
         //尋路
         if (FindPath(_chooseIndex, posIndex))
@@ -357,6 +359,8 @@ public class MainControllor : MonoBehaviour
             }
             _balls[_chooseIndex].SetMove(_path);
         }
+        else
+            _chooseTarget = -1;
     }
 
     /// <summary>
