@@ -77,6 +77,7 @@ public class Game
         Sound.MCScript = Main;
         Sound.EFS = Sound.gameObject.AddComponent<AudioSource>();
         Sound.BGMusic = Sound.gameObject.AddComponent<AudioSource>();
+        Sound.BGMusic.clip = new AudioClip { name = "Music" };
         Sound.Eliminate = new AudioClip { name = "Eliminate" };
         Main.BGMScript = Sound;
 
@@ -149,7 +150,7 @@ public class Game
     }
 
     /// <summary>
-    /// The screen as text: scores, next balls, the board with its cursors, the controls, and the sounds that played since the last look.
+    /// The screen as text: scores, next balls, the board with its cursors, the controls, whether music is heard, and the sounds that played since the last look.
     /// </summary>
     public string Screen()
     {
@@ -188,6 +189,7 @@ public class Game
                     screen.AppendLine($"== {panel.name} ==  {Controls(panel)}");
             }
         }
+        screen.AppendLine(Sound.BGMusic.isPlaying && !Sound.BGMusic.mute ? "Music: heard" : "Music: silent");
         screen.AppendLine("Sounds: " + string.Join(" ", Sound.EFS.Played.Select(clip => clip.name)));
         Sound.EFS.Played.Clear();
         return screen.ToString();

@@ -123,6 +123,21 @@ public class JobTests
     }
 
     [Fact]
+    public void MusicIsHeardOnlyWhileMusicIsOn()
+    {
+        Saved.Board("0:1");
+        Game game = new Game();
+        AudioSource music = game.Sound.BGMusic;
+        Assert.True(music.isPlaying && !music.mute);
+
+        game.Click("SetGame");
+        game.Click("BGM");
+        Assert.True(music.mute);
+        game.Click("BGM");
+        Assert.False(music.mute);
+    }
+
+    [Fact]
     public void QuitEndsTheRunAndTheNextStartResumes()
     {
         Saved.Board("0:1");

@@ -7,6 +7,12 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
 
+        public bool playOnAwake { get; set; } = true;
+
+        public bool mute { get; set; }
+
+        public bool isPlaying { get; private set; }
+
         /// <summary>
         /// The clips that played, oldest first; the host reads and clears it.
         /// </summary>
@@ -14,7 +20,14 @@ namespace UnityEngine
 
         public void Play()
         {
+            isPlaying = true;
             Played.Add(clip);
+        }
+
+        private void Awake()
+        {
+            if (playOnAwake && clip != null)
+                Play();
         }
     }
 }

@@ -9,6 +9,11 @@ public class BGM : MonoBehaviour
 
     public AudioClip Eliminate;
 
+    private void Update()
+    {
+        BGMusic.mute = MCScript.GetBGM() != 1;
+    }
+
     public void EFSEliminate()
     {
         if (MCScript.GetBGS() == 1)
