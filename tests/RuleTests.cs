@@ -84,6 +84,18 @@ public class RuleTests
     }
 
     [Fact]
+    public void ClearingTheWholeBoardBringsTheNextBalls()
+    {
+        Saved.Board("0:3 1:3 2:3 3:3 13:3", "1200");
+        Game game = new Game();
+
+        game.Click("13");
+        game.Click("4");
+
+        Assert.Equal(new[] { 1, 2 }, game.Board().Where(ball => ball != 0).OrderBy(ball => ball));
+    }
+
+    [Fact]
     public void ScoreDoublesForEachBallPastFive()
     {
         // Row 4 and column 4 meet at 40: nine balls.
