@@ -43,6 +43,12 @@ public class JobTests
         Game game = new Game();
         Assert.True(game.Main.Mask.activeSelf && game.Main.NewGameObj.activeSelf);
 
+        // Cancelled with no saved board: a click on a cell does nothing.
+        game.Click("CancelBtn");
+        game.Main.PosTFM.GetChild(40).GetComponent<Button>().OnPointerClick();
+        Assert.Equal(0, game.Board().Count(ball => ball != 0));
+        game.Click("NewGame");
+
         game.Type("");
         game.Click("HardLevel");
         game.Click("StartBtn");

@@ -35,7 +35,7 @@ public class MainControllor : MonoBehaviour
     public Toggle FastSpeed;
     public Button CloseBtn;
     public GameObject BallPrefab;
-    Dictionary<int, Ball> _balls;
+    Dictionary<int, Ball> _balls = new Dictionary<int, Ball>();
     ClickButton[] _posBtns;
     public Vector2 EliminateSpeed { get; private set; } = new Vector2(5, 5);
     public float MoveSpeed { get; private set; }
