@@ -59,6 +59,7 @@ public class JobTests
         Assert.All(game.Main.NextBall, ball => Assert.True(ball.gameObject.activeSelf));
         Assert.False(game.Main.Mask.activeSelf);
 
+        game.Click($"{System.Array.FindIndex(game.Board(), ball => ball != 0)}");
         int[] board = game.Board();
         game.Click("NewGame");
         game.Type("Zed");
@@ -66,6 +67,11 @@ public class JobTests
         Assert.Equal(board, game.Board());
         Assert.Equal("Player", game.Main.ScoreName.text);
         Assert.False(game.Main.Mask.activeSelf);
+
+        // The chosen ball is gone with the old board.
+        game.Click("NewGame");
+        game.Click("StartBtn");
+        Assert.All(Enumerable.Range(0, 81), n => Assert.Equal("Hyline", game.Main.PosTFM.GetChild(n).GetComponent<Image>().sprite.name));
     }
 
     [Fact]

@@ -1063,6 +1063,12 @@ public class MainControllor : MonoBehaviour
             Destroy(BallsTFM.GetChild(i).gameObject);
         }
         _balls = new Dictionary<int, Ball>();
+        if (_chooseIndex >= 0)
+            _posBtns[_chooseIndex].SetCursor(0);
+        if (_chooseTarget >= 0)
+            _posBtns[_chooseTarget].SetCursor(0);
+        _chooseIndex = -1;
+        _chooseTarget = -1;
         string result = "";
         for (int i = 0; i < 81; i++)
         {
