@@ -89,6 +89,15 @@ public class JobTests
         Assert.Equal(3, game.Board().Count(ball => ball != 0));
         Assert.Equal("Hyline", game.Main.PosTFM.GetChild(0).GetComponent<Image>().sprite.name);
         Assert.NotEqual("0000", PlayerPrefs.GetString("NextBalls"));
+
+        // A click while the ball glides is not taken.
+        Saved.Board("0:1 8:2");
+        game = new Game();
+        game.Click("0");
+        game.Main.PosTFM.GetChild(80).GetComponent<Button>().OnPointerClick();
+        Scene.Run(0.1f);
+        game.Click("8");
+        Assert.Equal('1', PlayerPrefs.GetString("BallsPos")[80]);
     }
 
     [Fact]

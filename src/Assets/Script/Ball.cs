@@ -43,6 +43,8 @@ public class Ball : MonoBehaviour
 
     public int BallIndex { get; private set; }
 
+    public bool IsMoving => _moving;
+
     public void SetPrefab(int ballIndex, MainControllor MCSript)
     {
         BallIndex = ballIndex;

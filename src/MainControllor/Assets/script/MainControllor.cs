@@ -310,6 +310,8 @@ public class MainControllor : MonoBehaviour
     /// <param name="posIndex"></param>
     public void ClickPos(int posIndex)
     {
+        if (_chooseIndex >= 0 && _balls[_chooseIndex].IsMoving)//球移動中
+            return;
         if (_balls.ContainsKey(posIndex))
         {
             //是球
