@@ -125,8 +125,10 @@ public class RuleTests
         Assert.Equal("Bob", PlayerPrefs.GetString("HeighScoreName"));
     }
 
-    [Fact]
-    public void BallsTheGamePlacesInALineVanishWithoutScore()
+    [Theory]
+    [InlineData("5000")]
+    [InlineData("5500")] // no cell left for the second
+    public void BallsTheGamePlacesInALineVanishWithoutScore(string next)
     {
         // A full board with no two alike side by side, but column 0 holds 5 in rows 0 to 3 and cell 45 is empty:
         // the ball at 36 moves to 45, and the next ball, a 5, can only go to 36.
@@ -134,7 +136,7 @@ public class RuleTests
         board[0] = board[9] = board[18] = board[27] = '5';
         board[45] = '0';
         PlayerPrefs.SetString("BallsPos", new string(board));
-        PlayerPrefs.SetString("NextBalls", "5000");
+        PlayerPrefs.SetString("NextBalls", next);
         Game game = new Game();
 
         game.Click("36");

@@ -271,7 +271,7 @@ public class MainControllor : MonoBehaviour
             if (_nextBalls[index] != 0)
             {
                 if (emptyIndex.Count <= 0)
-                    return;
+                    break;
                 tmpIndex = random.Next(0, emptyIndex.Count);
                 GenerateBall(emptyIndex[tmpIndex], _nextBalls[index]);
                 _ballChars[emptyIndex[tmpIndex]] = (char)(_nextBalls[index] + 48);
