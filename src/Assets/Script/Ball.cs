@@ -54,7 +54,7 @@ public class Ball : MonoBehaviour
 
     public void SetMove(List<Vector2> path)
     {
-        if (PlayerPrefs.GetInt("MoveSpeed") == 2)
+        if (PlayerPrefs.GetInt(MainControllor.MOVESPEED) == 2)
         {
             transform.localPosition = path[path.Count - 1];
             _MCScript.CheckEliminate();
