@@ -245,7 +245,7 @@ public class MainControllor : MonoBehaviour
         else
         {
             _nextBalls[3] = 0;
-            _nextBallChars[3] = (char)48;
+            _nextBallChars[3] = '0';
             NextBall[3].gameObject.SetActive(false);
         }
 
@@ -296,7 +296,7 @@ public class MainControllor : MonoBehaviour
             {
                 _balls[item].SetEliminate();
                 _balls.Remove(item);
-                _ballChars[item] = (char)48;
+                _ballChars[item] = '0';
             }
             PlayerPrefs.SetString(BALLS, new string(_ballChars));
         }
@@ -539,7 +539,7 @@ public class MainControllor : MonoBehaviour
         _balls.Remove(_chooseIndex);
 
         _ballChars[_chooseTarget] = (char)(_balls[_chooseTarget].BallIndex + 48);
-        _ballChars[_chooseIndex] = (char)48;
+        _ballChars[_chooseIndex] = '0';
         PlayerPrefs.SetString(BALLS, new string(_ballChars));
         //檢查消除
         Dictionary<int, bool> eliminates = new Dictionary<int, bool>();
@@ -558,7 +558,7 @@ public class MainControllor : MonoBehaviour
             {
                 _balls[item].SetEliminate();
                 _balls.Remove(item);
-                _ballChars[item] = (char)48;
+                _ballChars[item] = '0';
             }
             PlayerPrefs.SetString(BALLS, new string(_ballChars));
         }
