@@ -17,8 +17,7 @@ public class ClickButton : MonoBehaviour
 
     private void ClickSelf()
     {
-        int _thisButtonNum = transform.GetSiblingIndex();
-        MCScript.ClickPos(_thisButtonNum);
+        MCScript.ClickPos(transform.GetSiblingIndex());
     }
 
     public Vector2 LocalPos
